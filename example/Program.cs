@@ -54,13 +54,14 @@ public static class Host
 
     private static string Run(string verb, string argument)
     {
+        StartPanel start = Object.FindObjectOfType<StartPanel>();
         GameObject hero = GameObject.FindGameObjectWithTag("Player");
         GameOverPanel over = Object.FindObjectOfType<GameOverPanel>();
         EnemyChoose[] entries = Object.FindObjectsOfType<EnemyChoose>();
         switch (verb)
         {
-            case "start" when Object.FindObjectOfType<StartPanel>() != null:
-                Object.FindObjectOfType<StartPanel>().StartButtonClick();
+            case "start" when start != null:
+                start.StartButtonClick();
                 return null;
             case "tap" when hero != null:
                 // The attack button: the hero's Animator plays the slash of its look's weapon type.

@@ -535,6 +535,7 @@ namespace UnityEngine
             Behaviours<BoxCollider2D>(true).FirstOrDefault(c => c.Contains(point, new Vector2()))?.gameObject.SendMessage("OnMouseDown");
         }
 
+        // Enabled behaviours of live objects; MonoBehaviours only where Start has or has not run.
         private static List<T> Behaviours<T>(bool started) where T : Behaviour
         {
             return Live().SelectMany(go => go.components.OfType<T>()).Where(b => b.enabled && (b.started == started || !(b is MonoBehaviour))).ToList();

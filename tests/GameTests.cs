@@ -101,6 +101,7 @@ public class GameTests
     [Fact]
     public void GameOverStopsAllAndSavesTheKilledLooks()
     {
+        TextWriter console = Console.Out;
         StringWriter output = new StringWriter();
         Console.SetOut(output);
         Host.Do("start");
@@ -108,7 +109,7 @@ public class GameTests
         Die();
         float x = HeroX;
         Host.Do("wait 1");
-        Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+        Console.SetOut(console);
         Assert.Equal(x, HeroX);
         Assert.True(GameController.Instance.gameOverPanel.activeSelf);
         Assert.Equal(new[] { look }, EnemyData.GetEnemy().enemyList);
@@ -209,6 +210,7 @@ public class GameTests
     [Fact]
     public void AdsShowTheBannerAndReloadTheInterstitialAfterEachClose()
     {
+        TextWriter console = Console.Out;
         StringWriter output = new StringWriter();
         Console.SetOut(output);
         Host.Boot();
@@ -216,7 +218,7 @@ public class GameTests
         Die();
         Host.Do("life");
         Die();
-        Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+        Console.SetOut(console);
         Assert.Contains("[ad] banner shown", output.ToString());
         Assert.Equal(2, output.ToString().Split("[ad] interstitial shown").Length - 1);
     }
