@@ -503,7 +503,7 @@ namespace UnityEngine
         public static void Step(float deltaTime)
         {
             Time.deltaTime = deltaTime;
-            foreach (MonoBehaviour mb in Behaviours<MonoBehaviour>(false))
+            foreach (MonoBehaviour mb in Behaviours<MonoBehaviour>().Where(mb => !mb.started))
             {
                 mb.started = true;
                 mb.Call("Start");
@@ -522,7 +522,7 @@ namespace UnityEngine
                     c.Next();
                 }
             }
-            foreach (Animator a in Behaviours<Animator>(true))
+            foreach (Animator a in Behaviours<Animator>())
             {
                 a.Advance(deltaTime);
             }
@@ -532,18 +532,14 @@ namespace UnityEngine
         // A click at a point of the world reaches the object whose collider holds it.
         public static void Click(Vector2 point)
         {
-            Behaviours<BoxCollider2D>(true).FirstOrDefault(c => c.Contains(point, new Vector2()))?.gameObject.SendMessage("OnMouseDown");
+            Behaviours<BoxCollider2D>().FirstOrDefault(c => c.Contains(point, new Vector2()))?.gameObject.SendMessage("OnMouseDown");
         }
 
-        // Enabled behaviours of live objects; MonoBehaviours only where Start has or has not run.
-        private static List<T> Behaviours<T>(bool started) where T : Behaviour
-        {
-            return Live().SelectMany(go => go.components.OfType<T>()).Where(b => b.enabled && (b.started == started || !(b is MonoBehaviour))).ToList();
-        }
+        private static List<T> Behaviours<T>() where T : Behaviour => Object.FindObjectsOfType<T>().Where(b => b.enabled).ToList();
 
         private static void Send(string message)
         {
-            foreach (MonoBehaviour mb in Behaviours<MonoBehaviour>(true))
+            foreach (MonoBehaviour mb in Behaviours<MonoBehaviour>().Where(mb => mb.started))
             {
                 mb.Call(message);
             }
@@ -552,7 +548,7 @@ namespace UnityEngine
         // Sends OnTriggerEnter2D to both objects once, when two box colliders begin to overlap.
         private static void Triggers()
         {
-            List<BoxCollider2D> colliders = Behaviours<BoxCollider2D>(true);
+            List<BoxCollider2D> colliders = Behaviours<BoxCollider2D>();
             HashSet<(BoxCollider2D, BoxCollider2D)> now = new HashSet<(BoxCollider2D, BoxCollider2D)>();
             for (int i = 0; i < colliders.Count; i++)
             {
