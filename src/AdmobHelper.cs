@@ -103,25 +103,32 @@ public class AdmobHelper : MonoBehaviour
     /// </summary>
     public void ShowRewardedAd()
     {
-        // If the placement isn't ready nothing is shown and rewardCallbackEvent never fires, so no
-        // reward is granted.
+        // If the placement isn't ready nothing is shown and no reward is granted; the handlers
+        // added for this show are dropped, as after a shown one.
         if (Advertisement.IsReady("rewardedVideo"))
         {
             var options = new ShowOptions { resultCallback = HandleShowResult };
             Advertisement.Show("rewardedVideo", options);
         }
+        else
+        {
+            rewardCallbackEvent = null;
+        }
     }
 
     void HandleShowResult(ShowResult result)
     {
+        // The handlers serve this show alone, so they don't pile up on this kept object.
+        rewardAdCallback callback = rewardCallbackEvent;
+        rewardCallbackEvent = null;
         switch (result)
         {
             case ShowResult.Finished:
                 Debug.Log("The ad was successfully shown.");
                 // Only a finished view grants the reward; skipped and failed views just log.
-                if (rewardCallbackEvent != null)
+                if (callback != null)
                 {
-                    rewardCallbackEvent();
+                    callback();
                 }
                 break;
             case ShowResult.Skipped:

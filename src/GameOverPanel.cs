@@ -35,6 +35,16 @@ public class GameOverPanel : MonoBehaviour
         Init();
     }
 
+    /// <summary>
+    /// Hiding the panel (a revive) stops the record effect's coroutine, so the effect ends here and
+    /// doesn't show on a later panel.
+    /// </summary>
+    private void OnDisable()
+    {
+        historyHitImage.transform.DOKill();
+        historyHitImage.transform.localScale = Vector3.zero;
+    }
+
     void Init()
     {
         //获得分之类的

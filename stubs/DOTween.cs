@@ -1,5 +1,6 @@
 // Stand-in for DOTween (DG.Tweening): DOMove and DOScale tweens, eased linearly, advanced every frame
-// by a hidden object that is kept across scene loads. A tween whose target is destroyed is dropped.
+// by a hidden object that is kept across scene loads, and DOKill. A tween whose target is destroyed
+// is dropped.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -26,6 +27,9 @@ namespace DG.Tweening
     {
         public static Tween DOMove(this Transform target, Vector3 endValue, float duration) => TweenRunner.Add(new Tween { target = target, from = target.position, to = endValue, duration = duration });
         public static Tween DOScale(this Transform target, float endValue, float duration) => TweenRunner.Add(new Tween { target = target, from = target.localScale, to = Vector3.one * endValue, duration = duration, scale = true });
+
+        // Stops the target's tweens where they stand, with no onComplete; returns how many.
+        public static int DOKill(this Component target) => TweenRunner.Kill(target.transform);
     }
 
     public class TweenRunner : MonoBehaviour
@@ -45,6 +49,8 @@ namespace DG.Tweening
             tweens.Add(tween);
             return tween;
         }
+
+        internal static int Kill(Transform target) => tweens.RemoveAll(t => t.target == target);
 
         private void Update()
         {

@@ -257,6 +257,11 @@ namespace UnityEngine
             {
                 Activate();
             }
+            else if (!value && wasActive && !prefab && !destroyed)
+            {
+                // OnDisable for the components that had OnEnable.
+                components.Where(c => c.awoken).ToList().ForEach(c => c.Call("OnDisable"));
+            }
         }
 
         internal void Activate()

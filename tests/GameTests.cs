@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Assets.HeroEditor.Common.CharacterScripts;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -159,6 +160,8 @@ public class GameTests
         Die();
         int score = GameController.Instance.Score;
         Host.Do("life");
+        // The kept ad helper holds no revive handler once the video is over.
+        Assert.Null(typeof(AdmobHelper).GetField("rewardCallbackEvent", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AdmobHelper.Instance));
         Assert.Empty(Foes);
         Assert.False(GameController.Instance.gameOverPanel.activeSelf);
         float x = HeroX;
