@@ -257,7 +257,7 @@ namespace UnityEngine
             {
                 Activate();
             }
-            else if (!value && wasActive && !prefab && !destroyed)
+            else if (!value && wasActive)
             {
                 // OnDisable for the components that had OnEnable.
                 components.Where(c => c.awoken).ToList().ForEach(c => c.Call("OnDisable"));
